@@ -17,6 +17,11 @@ namespace ZALNERA.SSO.Utility
             String ErrParam = string.Format("ErrCode={0}", (int)errCode);
             ErrParam += string.Format("&ErrMessage={0}", HttpUtility.UrlEncode(message));
             ErrParam += string.Format("&RetutnUrl={0}", HttpUtility.UrlEncode(returnUrl));
+            CookieDomain domain = GetCurrentHostDomain();
+            if (domain != null)
+            {
+                HttpContext.Current.Response.Redirect(domain.LoginUrl + "?" + ErrParam);
+            }
         }
 
         public static void RedirectLogin(string challengeNumber, string systemCode, string returnUrl, string message = null)
