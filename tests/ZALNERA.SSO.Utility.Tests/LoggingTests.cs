@@ -116,6 +116,27 @@ namespace ZALNERA.SSO.Utility.Tests
         }
 
         [Fact]
+        public void FileLoggerWritesToTheConsoleOutsideARequest()
+        {
+            var properties = new NameValueCollection { { "level", "Warn" }, { "showDateTime", "false" }, { "showLogName", "false" } };
+            ILogger logger = new FileLoggerFA(properties).GetLogger(typeof(LoggingTests));
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                logger.Info("hidden");
+                logger.Error("shown", new InvalidOperationException("bad"));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("[Error] shown System.InvalidOperationException: bad" + Environment.NewLine, output.ToString());
+            Assert.DoesNotContain("hidden", output.ToString());
+        }
+
+        [Fact]
         public void UtilityLoggerAppendsBufferedLinesToLogPath()
         {
             string path = ConfigurationManager.AppSettings["LogPath"];

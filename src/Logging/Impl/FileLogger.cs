@@ -50,7 +50,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             line.Append(message);
             if (e != null)
             {
-                line.Append(Environment.NewLine).Append(e);
+                line.Append(' ').Append(e);
             }
 
             lock (_syncObject)
