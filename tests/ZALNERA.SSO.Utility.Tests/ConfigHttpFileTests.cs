@@ -36,13 +36,20 @@ namespace ZALNERA.SSO.Utility.Tests
             Assert.Null(sslUrl);
         }
 
-        /// <summary>Answers each request on 127.0.0.1 with "METHOD RawUrl|body".</summary>
-        private static string Echo(Func<string, string> call)
+        /// <summary>A port on 127.0.0.1 that nothing listens on.</summary>
+        internal static int FreePort()
         {
             var socket = new TcpListener(IPAddress.Loopback, 0);
             socket.Start();
-            string root = "http://127.0.0.1:" + ((IPEndPoint)socket.LocalEndpoint).Port + "/";
+            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
             socket.Stop();
+            return port;
+        }
+
+        /// <summary>Answers each request on 127.0.0.1 with "METHOD RawUrl|body".</summary>
+        private static string Echo(Func<string, string> call)
+        {
+            string root = "http://127.0.0.1:" + FreePort() + "/";
 
             using (var listener = new HttpListener())
             {
@@ -107,11 +114,7 @@ namespace ZALNERA.SSO.Utility.Tests
         {
             Assert.True(bool.Parse(Echo(root => OptionMananger.Instance.CheckUri(root).ToString())));
 
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            int closedPort = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
-            Assert.False(OptionMananger.Instance.CheckUri("http://127.0.0.1:" + closedPort + "/"));
+            Assert.False(OptionMananger.Instance.CheckUri("http://127.0.0.1:" + FreePort() + "/"));
         }
 
         [Fact]

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using MySqlConnector;
 using Xunit;
 using ZALNERA.SSO.Utility.Logging;
@@ -105,11 +103,7 @@ namespace ZALNERA.SSO.Utility.Tests
         [Fact]
         public void AnUnreachableServerWritesNothingAndThrowsNothing()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
+            int closedPort = ConfigHttpFileTests.FreePort();
             string name = "down-" + Guid.NewGuid().ToString("N");
             NewLogger(name, "Server=localhost;Port=" + closedPort + ";Database=sso_log;User ID=sso_log;Password=sso_log;Connection Timeout=5").Error("lost");
             Assert.Empty(Rows(name));
