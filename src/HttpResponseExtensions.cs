@@ -90,12 +90,12 @@ namespace ZALNERA.SSO.Utility
             //creates the html text
             StringBuilder strForm = new StringBuilder();
             strForm.Append("<form id=\"" + formID + "\" name=\"" +
-                           formID + "\" action=\"" + url +
+                           formID + "\" action=\"" + HttpUtility.HtmlAttributeEncode(url) +
                            "\" method=\"POST\">");
             foreach (string key in data)
             {
-                strForm.Append("<input type=\"hidden\" name=\"" + key +
-                               "\" value=\"" + data[key] + "\">");
+                strForm.Append("<input type=\"hidden\" name=\"" + HttpUtility.HtmlAttributeEncode(key) +
+                               "\" value=\"" + HttpUtility.HtmlAttributeEncode(data[key]) + "\">");
             }
 
             strForm.Append("</form>");
@@ -245,7 +245,7 @@ namespace ZALNERA.SSO.Utility
             CookieDomain domain = GetCurrentHostDomain();
             if (domain != null)
             {
-                HttpContext.Current.Response.Redirect(domain.ExitAllUrl + "&url=" + returnUrl, false);
+                HttpContext.Current.Response.Redirect(domain.ExitAllUrl + "&url=" + HttpUtility.UrlEncode(returnUrl), false);
             }
         }
 
@@ -277,7 +277,7 @@ namespace ZALNERA.SSO.Utility
                     defaultSitePort = regex.Match(defaultSiteUrl).Result("${port}");
                     if (currentPort != defaultSitePort)
                     {
-                        return ReturnUrl.Replace(currentPort, defaultSitePort);
+                        return ReturnUrl.Remove(m.Groups["port"].Index, currentPort.Length).Insert(m.Groups["port"].Index, defaultSitePort);
                     }
                 }
             }
@@ -310,7 +310,7 @@ namespace ZALNERA.SSO.Utility
                         defaultSitePort = regex.Match(defaultSiteUrl).Result("${port}");
                         if (currentPort != defaultSitePort)
                         {
-                            return ReturnUrl.Replace(currentPort, defaultSitePort);
+                            return HttpUtility.UrlEncode(ReturnUrl.Remove(m.Groups["port"].Index, currentPort.Length).Insert(m.Groups["port"].Index, defaultSitePort), System.Text.Encoding.UTF8);
                         }
                     }
 

@@ -57,10 +57,11 @@ namespace ZALNERA.SSO.Utility
                 if (target != "")
                 {
                     string[] sqlInjectionKey = key.Split('|');
+                    target = System.Text.RegularExpressions.Regex.Replace(target, @"\s", " ");
 
                     foreach (string key_word in sqlInjectionKey)
                     {    
-                        if (target.IndexOf(key_word) >= 0)//对每个关键词执行检索和检测如果在target字符串中发现了其中一个存在
+                        if (target.IndexOf(key_word, StringComparison.OrdinalIgnoreCase) >= 0)//对每个关键词执行检索和检测如果在target字符串中发现了其中一个存在
                         {
                             //说明这就是攻击目标了
                             returnValue = false;

@@ -57,7 +57,7 @@ namespace ZALNERA.SSO.Utility
             try
             {
                 WebRequest webRequest = WebRequest.Create(strUri);
-                webRequest.GetResponse();
+                webRequest.GetResponse().Close();
                 return true;
             }
             catch

@@ -42,7 +42,7 @@ namespace ZALNERA.SSO.Utility
                     int j = 0;
                     // An item with no '=' gets an empty value. A name that appears twice keeps its
                     // last value, because the indexer overwrites.
-                    foreach (var ite in item.Split('='))
+                    foreach (var ite in item.Split(new char[] { '=' }, 2))
                     {
                         if (j == 0)
                         { name = ite; }

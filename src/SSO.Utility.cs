@@ -549,6 +549,8 @@ namespace ZALNERA.Utility
         public bool Connect(string remoteAddr, string userName, string password)
         {
             bool isOk = LogonUser(userName, remoteAddr, password, LOGON32_LOGON_NEW_CREDENTIALS, LOGON32_PROVIDER_DEFAULT, ref token);
+            if (!isOk)
+                return false;
             newIdentity = new System.Security.Principal.WindowsIdentity(token);
             impersonatedUser = newIdentity.Impersonate();
             return true;
@@ -563,6 +565,8 @@ namespace ZALNERA.Utility
             {
                 if (impersonatedUser != null)
                     impersonatedUser.Undo();
+                if (newIdentity != null)
+                    newIdentity.Dispose();
                 if (token != IntPtr.Zero)
                     CloseHandle(token);
             }
@@ -612,7 +616,7 @@ namespace ZALNERA.Utility
                 return null;
             else if (filePath.IndexOf('\\') == -1)
             {
-                return filePath + '\\';
+                return ".\\";
             }
             else
             {
@@ -642,7 +646,7 @@ namespace ZALNERA.Utility
             var pathRoot = GetNetworkAddressStorage();
             var fileUrl = GetRelativePath(pathRoot, fileName);
 
-            if (string.IsNullOrEmpty(fileUrl))
+            if (string.IsNullOrEmpty(fileUrl) || fileUrl == fileName)
             {
                 string applicationPath = GetApplicationPath();
                 fileUrl = GetRelativePath(applicationPath, fileName);

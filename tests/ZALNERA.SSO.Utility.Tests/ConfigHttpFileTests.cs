@@ -115,6 +115,27 @@ namespace ZALNERA.SSO.Utility.Tests
             Assert.True(bool.Parse(Echo(root => OptionMananger.Instance.CheckUri(root).ToString())));
 
             Assert.False(OptionMananger.Instance.CheckUri("http://127.0.0.1:" + FreePort() + "/"));
+
+            // Each check must give its connection back, or the third one waits for a free one.
+            string root = "http://127.0.0.1:" + FreePort() + "/";
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(root);
+                listener.Start();
+                Task.Run(() =>
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        context.Response.OutputStream.Write(new byte[] { 65 }, 0, 1);
+                        context.Response.Close();
+                    }
+                });
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.True(OptionMananger.Instance.CheckUri(root));
+                }
+            }
         }
 
         [Fact]
@@ -157,8 +178,9 @@ namespace ZALNERA.SSO.Utility.Tests
         public void FileHelperMapsPathsInsideARequest()
         {
             WebSite site = WebSite.With();
-            string body = site.Run("Response.Write(ZALNERA.Utility.FileHelper.GetApplicationPath() + \"|\" + ZALNERA.Utility.FileHelper.MapPathLocal(\"~/log/x.txt\")); Response.End();").Body;
-            Assert.Equal(site.Dir + "/|" + site.Dir + "/log/x.txt", body);
+            string body = site.Run("Response.Write(ZALNERA.Utility.FileHelper.GetApplicationPath() + \"|\" + ZALNERA.Utility.FileHelper.MapPathLocal(\"~/log/x.txt\")" +
+                " + \"|\" + ZALNERA.Utility.FileHelper.GetRelativePath(ZALNERA.Utility.FileHelper.MapPathLocal(\"~/log/x.txt\"))); Response.End();").Body;
+            Assert.Equal(site.Dir + "/|" + site.Dir + "/log/x.txt|log/x.txt", body);
         }
 
         [Fact]

@@ -131,6 +131,21 @@ namespace ZALNERA.SSO.Utility.Tests
         }
 
         [Fact]
+        public void FactoriesHandOutLoggersToConcurrentCallers()
+        {
+            foreach (ILoggerFactoryAdapter factory in new ILoggerFactoryAdapter[] { new FileLoggerFA(new NameValueCollection()), new DBLoggerFA(Settings) })
+            {
+                System.Threading.Tasks.Parallel.For(0, 8, thread =>
+                {
+                    for (int i = 0; i < 20000; i++)
+                    {
+                        Assert.NotNull(factory.GetLogger("n" + i));
+                    }
+                });
+            }
+        }
+
+        [Fact]
         public void UtilityLoggerAppendsBufferedLinesToLogPath()
         {
             string path = ConfigurationManager.AppSettings["LogPath"];
@@ -145,6 +160,18 @@ namespace ZALNERA.SSO.Utility.Tests
             Assert.Equal(2, lines.Length);
             Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}\tfirst a{500}$", lines[0]);
             Assert.EndsWith("\tsecond " + new string('b', 600), lines[1]);
+
+            File.Delete(path);
+            System.Threading.Tasks.Parallel.For(0, 8, thread =>
+            {
+                for (int i = 0; i < 100; i++)
+                {
+                    logger.WriteLine(new string('c', 1100));
+                }
+            });
+            lines = File.ReadAllLines(path);
+            Assert.Equal(800, lines.Length);
+            Assert.All(lines, line => Assert.EndsWith("\t" + new string('c', 1100), line));
         }
     }
 }

@@ -39,6 +39,9 @@ namespace ZALNERA.SSO.Utility.Tests
             Assert.True(InjectionUntainter.SQLCheck("bob", 2));
             Assert.False(InjectionUntainter.SQLCheck("1 and 1=1", 2));
             Assert.False(InjectionUntainter.SQLCheck(null, 1));
+            Assert.False(InjectionUntainter.SQLCheck("DELETE FROM users", 1));
+            Assert.False(InjectionUntainter.SQLCheck("select\tname from users", 1));
+            Assert.False(InjectionUntainter.SQLCheck("1 AND 1=1", 2));
         }
 
         [Fact]
@@ -67,8 +70,9 @@ namespace ZALNERA.SSO.Utility.Tests
         [Fact]
         public void QueryStringHelperDecodesValuesAndEncodesThem()
         {
-            NameValueCollection data = QueryStringHelper.FromUrl("http://h/p?a=1&b=x%20y&c");
+            NameValueCollection data = QueryStringHelper.FromUrl("http://h/p?a=1&b=x%20y&c&d=YQ==");
             Assert.Equal("1", data["a"]);
+            Assert.Equal("YQ==", data["d"]);
             Assert.Equal("x y", data["b"]);
             Assert.Equal(string.Empty, data["c"]);
 

@@ -45,8 +45,8 @@ namespace ZALNERA.SSO.Utility.Tests
         public void RedirectsGoToTheCurrentHostsDomain()
         {
             Assert.Equal("http://localhost:8080/Default.aspx", Site.Run("HttpResponseExtensions.RedirectDefaultSite();").Location);
-            Assert.Equal("http://localhost:8080/wd_sso_logout.axd?action=exitall&url=http://localhost:8080/bye",
-                Site.Run("HttpResponseExtensions.RedirectSSOExitAll(\"http://localhost:8080/bye\");").Location);
+            Assert.Equal("http://localhost:8080/wd_sso_logout.axd?action=exitall&url=" + Encode("http://localhost:8080/bye?a=1&b=2"),
+                Site.Run("HttpResponseExtensions.RedirectSSOExitAll(\"http://localhost:8080/bye?a=1&b=2\");").Location);
 
             PageResult error = Site.Run("HttpResponseExtensions.RedirectError(\"no access\", ErrorCode.NotAccessAuthorization, \"http://localhost:8080/x\");");
             Assert.Equal(302, error.Status);
@@ -72,9 +72,10 @@ namespace ZALNERA.SSO.Utility.Tests
         [Fact]
         public void RedirectAndPostWritesASubmittingForm()
         {
-            string body = Site.Run("HttpResponseExtensions.RedirectAndPOST(this, \"http://localhost:8080/post.aspx\", new System.Collections.Specialized.NameValueCollection { { \"token\", \"t1\" } });").Body;
+            string body = Site.Run("HttpResponseExtensions.RedirectAndPOST(this, \"http://localhost:8080/post.aspx\", new System.Collections.Specialized.NameValueCollection { { \"token\", \"t1\" }, { \"note\", \"a\\\"b<c\" } });").Body;
             Assert.Contains("<form id=\"PostForm\" name=\"PostForm\" action=\"http://localhost:8080/post.aspx\" method=\"POST\">", body);
             Assert.Contains("<input type=\"hidden\" name=\"token\" value=\"t1\">", body);
+            Assert.Contains("<input type=\"hidden\" name=\"note\" value=\"a&quot;b&lt;c\">", body);
             Assert.Contains("vPostForm.submit();", body);
         }
 
@@ -87,7 +88,7 @@ namespace ZALNERA.SSO.Utility.Tests
                 " HttpResponseExtensions.ReplaceUrlPort(\"http://other:8080/a\", \"http://localhost:8080/\") + \"|\" +" +
                 " HttpResponseExtensions.ReplaceUrlPort(\"http://localhost:9090/a\") + \"|\" +" +
                 " HttpResponseExtensions.ReplaceUrlPort(\"http://localhost/a\")); Response.End();").Body;
-            Assert.Equal("http://localhost:8080/a|http://localhost:9090/a|http://other:8080/a|http://localhost:8080/a|" + Encode("http://localhost/a"), body);
+            Assert.Equal("http://localhost:8080/a|http://localhost:9090/a|http://other:8080/a|" + Encode("http://localhost:8080/a") + "|" + Encode("http://localhost/a"), body);
         }
 
         [Fact]

@@ -69,7 +69,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
                 if (_message.IndexOf("^") >= 0)
                 {
                     loggingEvent.UserName = _message.Split('^')[0];
-                    loggingEvent.MessageObject = _message.Split('^')[1];
+                    loggingEvent.MessageObject = _message.Substring(_message.IndexOf("^") + 1);
                 }
                 else
                 {
@@ -348,6 +348,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             }
             catch (Exception ex)
             {
+                Console.WriteLine("不能打开数据库连接:{0}", ex);
                 this.m_dbConnection = null;
             }
         }

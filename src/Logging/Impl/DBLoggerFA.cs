@@ -57,7 +57,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             if (result == null)
             {
                 result = new DBLogger(name, this._Level, this._dateTimeFormat, this._connectionType, this._connectionString, this._commandText, this._parameters);
-                this._logs.Add(name, result);
+                this._logs[name] = result;
             }
             return result;
         }

@@ -81,7 +81,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             if (result == null)
             {
                 result = new FileLogger(this._fileName, name, this._Level, this._showDateTime, this._showLogName, this._dateTimeFormat);
-                this._logs.Add(name, result);
+                this._logs[name] = result;
             }
             return result;
         }

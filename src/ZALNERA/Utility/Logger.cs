@@ -62,11 +62,14 @@ namespace ZALNERA.Utility
             string outputString = string.Format("{0}\t{1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), message);
 
             Console.WriteLine(outputString);
-            _cache.AppendLine(outputString); 
-            if (_cache.Length > _cache_size)
+            lock (_syncObject)
             {
-                File.AppendAllText(Path, _cache.ToString());
-                _cache.Remove(0, _cache.Length);
+                _cache.AppendLine(outputString); 
+                if (_cache.Length > _cache_size)
+                {
+                    File.AppendAllText(Path, _cache.ToString());
+                    _cache.Remove(0, _cache.Length);
+                }
             }
         } 
         #endregion 
