@@ -32,38 +32,38 @@ namespace ZALNERA.SSO.Utility
             }
 
             var context = HttpContext.Current;
-            string url = context.Request.Url.Host;
+            string host = context.Request.Url.Host;
             foreach (string key in SSOSettings.Instance.CookieDomains.Keys)
             {
                 CookieDomain domain = SSOSettings.Instance.CookieDomains[key];
-                if (RegexUtils.ContainsRegex(url, domain.Regex))
+                if (RegexUtils.ContainsRegex(host, domain.Regex))
                 {
                     string loginUrl = domain.LoginUrl;
-                    string pram = "";
+                    string param = "";
                     if (!string.IsNullOrEmpty(returnUrl))
                     {
                         returnUrl = ReplaceUrlPort(returnUrl, domain.DefaultSite);
-                        pram += string.Format("RetutnUrl={0}", HttpUtility.UrlEncode(returnUrl));
+                        param += string.Format("RetutnUrl={0}", HttpUtility.UrlEncode(returnUrl));
                     }
 
                     if (!string.IsNullOrEmpty(systemCode))
                     {
-                        pram += string.Format("&SystemCode={0}", systemCode);
+                        param += string.Format("&SystemCode={0}", systemCode);
                     }
 
                     if (!string.IsNullOrEmpty(challengeNumber))
                     {
-                        pram += string.Format("&ChallengeNumber={0}", HttpUtility.UrlEncode(challengeNumber));
+                        param += string.Format("&ChallengeNumber={0}", HttpUtility.UrlEncode(challengeNumber));
                     }
 
                     if (!string.IsNullOrEmpty(message))
                     {
-                        pram += string.Format("&message={0}", HttpUtility.UrlEncode(message));
+                        param += string.Format("&message={0}", HttpUtility.UrlEncode(message));
                     }
 
-                    if (!string.IsNullOrEmpty(pram))
+                    if (!string.IsNullOrEmpty(param))
                     {
-                        loginUrl = loginUrl + "?" + pram;
+                        loginUrl = loginUrl + "?" + param;
                     }
 
                     HttpContext.Current.Response.Redirect(loginUrl);
@@ -134,11 +134,11 @@ namespace ZALNERA.SSO.Utility
             foreach (var key in SSOSettings.Instance.CookieDomains.Keys)
             {
                 var domain = SSOSettings.Instance.CookieDomains[key];
-                var url = domain.myHost.Trim();
-                cssLink += cssLinkPrefix + url + cssLinkSuffix;
+                var host = domain.myHost.Trim();
+                cssLink += cssLinkPrefix + host + cssLinkSuffix;
                 if (string.IsNullOrEmpty(siteUrl))
                 {
-                    siteUrl = url;
+                    siteUrl = host;
                 }
             }
 
@@ -252,11 +252,11 @@ namespace ZALNERA.SSO.Utility
         private static CookieDomain GetCurrentHostDomain()
         {
             var context = HttpContext.Current;
-            string url = context.Request.Url.Host;
+            string host = context.Request.Url.Host;
             foreach (string key in SSOSettings.Instance.CookieDomains.Keys)
             {
                 CookieDomain domain = SSOSettings.Instance.CookieDomains[key];
-                if (RegexUtils.ContainsRegex(url, domain.Regex))
+                if (RegexUtils.ContainsRegex(host, domain.Regex))
                 {
                     return domain;
                 }

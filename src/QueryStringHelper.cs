@@ -42,12 +42,12 @@ namespace ZALNERA.SSO.Utility
                     int j = 0;
                     // An item with no '=' gets an empty value. A name that appears twice keeps its
                     // last value, because the indexer overwrites.
-                    foreach (var ite in item.Split(new char[] { '=' }, 2))
+                    foreach (var part in item.Split(new char[] { '=' }, 2))
                     {
                         if (j == 0)
-                        { name = ite; }
+                        { name = part; }
                         else
-                        { value = ite; }
+                        { value = part; }
                         j++;
                     }
                     data[name] = System.Web.HttpUtility.UrlDecode(value);

@@ -686,9 +686,9 @@ namespace ZALNERA.Utility
         /// <returns>返回false或者exception！=null，就代表不能创建</returns>
         public static bool IWillCreateFile(string filePath, System.Exception exception = null)
         {
-            string dic = GetDirectoryPath(filePath); //上传文件的保存路径 
+            string directoryPath = GetDirectoryPath(filePath); //上传文件的保存路径 
 
-            System.IO.DirectoryInfo dirInfo = new System.IO.DirectoryInfo(dic);
+            System.IO.DirectoryInfo dirInfo = new System.IO.DirectoryInfo(directoryPath);
             if (!dirInfo.Exists)
             {
                 try

@@ -24,10 +24,10 @@ namespace ZALNERA.SSO.Utility
                 // With no resolver, DTDs and external entities in the input are not fetched.
                 xmlDom.XmlResolver = null;
                 xmlDom.LoadXml(data);
-                XmlSerializer inpuSerializer = new XmlSerializer(typeof(T));
+                XmlSerializer serializer = new XmlSerializer(typeof(T));
                 // Malformed XML or a root element that does not match T raises an exception, which
                 // reaches the caller unchanged.
-                T loadedClass = (T)inpuSerializer.Deserialize(new XmlNodeReader(xmlDom));
+                T loadedClass = (T)serializer.Deserialize(new XmlNodeReader(xmlDom));
                 return loadedClass;
             }
             catch
@@ -50,7 +50,7 @@ namespace ZALNERA.SSO.Utility
                 // Mapping the empty prefix to the empty namespace suppresses the default xsi and
                 // xsd declarations on the root element.
                 ns.Add("", "");
-                XmlSerializer inpuSerializer = new XmlSerializer(typeof(T));
+                XmlSerializer serializer = new XmlSerializer(typeof(T));
                 MemoryStream stream = new MemoryStream();
                 XmlWriterSettings setting = new XmlWriterSettings();
                 // No byte-order mark is written, so the returned string does not start with
@@ -59,7 +59,7 @@ namespace ZALNERA.SSO.Utility
                 setting.Indent = true;
                 using (XmlWriter xWriter = XmlWriter.Create(stream, setting))
                 {
-                    inpuSerializer.Serialize(xWriter, info, ns);
+                    serializer.Serialize(xWriter, info, ns);
                 }
                 return Encoding.UTF8.GetString(stream.ToArray());
             }

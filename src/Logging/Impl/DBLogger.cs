@@ -423,7 +423,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
                     {
                         this.m_dbCommand.Prepare();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         try
                         {

@@ -27,7 +27,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
                 // falls back to All.
                 this._Level = (LogLevel)Enum.Parse(typeof(LogLevel), properties["level"], true);
             }
-            catch (Exception ei)
+            catch (Exception)
             {
                 this._Level = LogLevel.All;
             }

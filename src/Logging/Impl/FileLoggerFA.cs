@@ -28,7 +28,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             {
                 this._Level = (LogLevel)Enum.Parse(typeof(LogLevel), properties["level"], true);
             }
-            catch (Exception ei)
+            catch (Exception)
             {
                 this._Level = LogLevel.All;
             }
@@ -37,7 +37,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             {
                 this._showDateTime = bool.Parse(properties["showDateTime"]);
             }
-            catch (Exception ei)
+            catch (Exception)
             {
                 this._showDateTime = true;
             }
@@ -46,7 +46,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             {
                 this._showLogName = bool.Parse(properties["showLogName"]);
             }
-            catch (Exception ei)
+            catch (Exception)
             {
                 this._showLogName = true;
             }
@@ -62,7 +62,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
 
                 this._fileName = strDirectoryName + "sso" + DateTime.Now.ToString("yyyy-MM-dd") + ".log";
             }
-            catch (Exception ei)
+            catch (Exception)
             {
                 this._fileName = string.Empty;
             }

@@ -18,9 +18,9 @@ namespace Newtonsoft.Json
             _buffer = _emptyBuffer;
         }
 
-        public StringBuffer(int initalSize)
+        public StringBuffer(int initialSize)
         {
-            _buffer = new char[initalSize];
+            _buffer = new char[initialSize];
         } 
 
         public void Append(char value)
