@@ -271,7 +271,7 @@ namespace ZALNERA.SSO.Utility
             string defaultSitePort;
             if (m.Success)
             {
-                string currentPort = regex.Match(ReturnUrl).Result("${port}");
+                string currentPort = m.Result("${port}");
                 if (currentPort != "")
                 {
                     defaultSitePort = regex.Match(defaultSiteUrl).Result("${port}");
@@ -293,7 +293,7 @@ namespace ZALNERA.SSO.Utility
             string defaultSiteUrl = "";
             if (m.Success)
             {
-                string currentPort = regex.Match(ReturnUrl).Result("${port}");
+                string currentPort = m.Result("${port}");
                 if (currentPort != "")
                 {
                     Uri urlObj = new Uri(ReturnUrl);

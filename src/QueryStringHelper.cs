@@ -68,7 +68,7 @@ namespace ZALNERA.SSO.Utility
                     value = "";
                 if (!String.IsNullOrEmpty(key))
                 {
-                    result += String.Format("{0}={1}&", key, System.Web.HttpUtility.UrlEncode(value)); ;
+                    result += String.Format("{0}={1}&", key, System.Web.HttpUtility.UrlEncode(value));
                 }
                 else
                 {

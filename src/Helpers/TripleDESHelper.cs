@@ -20,10 +20,9 @@ namespace ZALNERA.SSO.Utility.Helpers
                 MD5CryptoServiceProvider objMD5 = new MD5CryptoServiceProvider();
                 byte[] byteHash, byteBuff;
 
-                string strTempKey = strKey;
                 byteHash = new byte[24];
 
-                Array.Copy(objMD5.ComputeHash(Encoding.UTF8.GetBytes(strTempKey)), 0, byteHash, 4, 16);
+                Array.Copy(objMD5.ComputeHash(Encoding.UTF8.GetBytes(strKey)), 0, byteHash, 4, 16);
                 objMD5 = null;
                 objDES.Key = byteHash;
                 objDES.Mode = CipherMode.ECB;
@@ -53,10 +52,9 @@ namespace ZALNERA.SSO.Utility.Helpers
                 MD5CryptoServiceProvider objMD5 = new MD5CryptoServiceProvider();
                 byte[] byteHash, byteBuff;
 
-                string strTempKey = strKey;
                 byteHash = new byte[24];
 
-                Array.Copy(objMD5.ComputeHash(Encoding.UTF8.GetBytes(strTempKey)), 0, byteHash, 4, 16);
+                Array.Copy(objMD5.ComputeHash(Encoding.UTF8.GetBytes(strKey)), 0, byteHash, 4, 16);
                 objMD5 = null;
 
                 objDES.Key = byteHash;

@@ -86,10 +86,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
         /// </summary>
         protected override bool IsLevelEnabled(LogLevel level)
         {
-            int iLevel = (int)level;
-            int iCurrentLogLevel = (int)this._currentLogLevel;
-
-            return iLevel >= iCurrentLogLevel;
+            return level >= this._currentLogLevel;
         }
         #endregion
 
@@ -223,7 +220,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
             IDbDataParameter param = null;
             // Reusing an existing parameter of the same name keeps repeated calls from adding
             // duplicates to the command.
-            if (command.Parameters.Contains(paramName) == true)
+            if (command.Parameters.Contains(paramName))
             {
                 param = (IDbDataParameter)command.Parameters[paramName];
             }

@@ -71,7 +71,7 @@ namespace ZALNERA.SSO.Utility.Logging.Impl
         /// </summary>
         protected override bool IsLevelEnabled(LogLevel level)
         {
-            return (int)level >= (int)this._currentLogLevel;
+            return level >= this._currentLogLevel;
         }
         #endregion
     }
