@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZALNERA.SSO.Utility.Tests
 {
-    public class WebJobsTests
+    public class WebSsoTests
     {
         private static WebSite Site
         {
