@@ -55,17 +55,18 @@ namespace ZALNERA.SSO.Utility.Tests
             {
                 listener.Prefixes.Add(root);
                 listener.Start();
-                Task serve = Task.Run(() =>
+                Task.Run(() =>
                 {
-                    HttpListenerContext context = listener.GetContext();
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    byte[] answer = Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.RawUrl + "|" + body);
-                    context.Response.OutputStream.Write(answer, 0, answer.Length);
-                    context.Response.Close();
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                        byte[] answer = Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.RawUrl + "|" + body);
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
                 });
-                string result = call(root);
-                serve.Wait(TimeSpan.FromSeconds(20));
-                return result;
+                return call(root);
             }
         }
 
@@ -117,25 +118,14 @@ namespace ZALNERA.SSO.Utility.Tests
             Assert.False(OptionMananger.Instance.CheckUri("http://127.0.0.1:" + FreePort() + "/"));
 
             // Each check must give its connection back, or the third one waits for a free one.
-            string root = "http://127.0.0.1:" + FreePort() + "/";
-            using (var listener = new HttpListener())
+            Echo(root =>
             {
-                listener.Prefixes.Add(root);
-                listener.Start();
-                Task.Run(() =>
-                {
-                    while (listener.IsListening)
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        context.Response.OutputStream.Write(new byte[] { 65 }, 0, 1);
-                        context.Response.Close();
-                    }
-                });
                 for (int i = 0; i < 3; i++)
                 {
                     Assert.True(OptionMananger.Instance.CheckUri(root));
                 }
-            }
+                return string.Empty;
+            });
         }
 
         [Fact]
